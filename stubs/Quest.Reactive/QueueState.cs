@@ -3,7 +3,7 @@
 namespace Quest.Reactive
 {
     /// <summary>
-    /// The state of the transmit queue: not yet activated, activated, or deactivated for good.
+    /// The state of the transmit queue: not yet activated, activated, or deactivated.
     /// </summary>
     public enum QueueState
     {
