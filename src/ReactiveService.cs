@@ -84,9 +84,7 @@ namespace CertifiedVersionEngine.Client.UsageData
                     this._productVersion.ToString(),
                     this._productTier,
                     new Dictionary<string, string>());
-            }
-
-            );
+            });
 
             this._logger.Debug("Reactive service started.");
             this._logger.Debug($"Reactive product ID: {this._productId}");
